@@ -48,6 +48,9 @@ namespace Signal.Pages
             TimePreSound = helpers_.TimePreSound;
             Volume = helpers_.Volume;
             CreateTimer();
+            // The volume setting runs 0 to 100, while the script takes 0 to 1; for example 75
+            // becomes 0.75.
+            await _jsRuntime.InvokeAsync<string>("VolumeChange", Math.Round(Volume / 100, 2));
         }
         int _Width;
         protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -56,9 +59,6 @@ namespace Signal.Pages
             {
                 var size = await ResizeService.GetBrowserWindowSize();
                 _Width = size.Width;
-                // The volume setting runs 0 to 100, while the script takes 0 to 1; for example 75
-                // becomes 0.75.
-                await _jsRuntime.InvokeAsync<string>("VolumeChange", Math.Round(Volume / 100, 2));                
             }
         }
 
