@@ -64,11 +64,9 @@ namespace Signal.Pages
 
         public void CreateTimer()
         {
-            var dueTime = 0;
-            var callback = new TimerCallback(CallbackTimer);
             // The timer fires at once, then every 1000 ms on a thread-pool thread, so the callback
             // must stay short and only reads the current state.
-            this.timer = new Timer(callback, dueTime, 0, 1000);
+            this.timer = new Timer(CallbackTimer, null, 0, 1000);
         }
         public async Task PlaySound(string sound)
         {
